@@ -194,9 +194,9 @@ namespace RENLEREX.Common
             {
                 return String.Empty;
             }
-            // Text shorter than maxCount is returned as it is. At exactly maxCount, Substring
-            // returns the same text.
-            if (s.Length < maxCount)
+            // Text up to maxCount characters long is returned as it is, with or without
+            // showEllipsis.
+            if (s.Length <= maxCount)
             {
                 return s;
             }
