@@ -143,7 +143,7 @@ namespace RENLEREX.Business.BO
             {
                 // Only a disconnected agent can be removed. Any other connection state is refused
                 // and logged.
-                if (ConnectionState == eConnectionState.cs_Disconnected)
+                if (ConnectionState == eConnectionState.Offline)
                 {
                     uint retCode = Configurator.RemoveAgent(AgentUsername);
                     if (retCode != 0)

@@ -159,7 +159,7 @@ namespace RENLEREX.Business.BO
 
             try
             {
-                if (ConnectionState == eConnectionState.cs_Disconnected)
+                if (ConnectionState == eConnectionState.Offline)
                 {
                     uint retCode = Configurator.RemoveScreenServer(ScreenServerName);
                     if (retCode != 0)

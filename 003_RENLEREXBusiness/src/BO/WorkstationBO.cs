@@ -228,7 +228,7 @@ namespace RENLEREX.Business.BO
 			{
 				// Only a disconnected workstation may be removed; any other connection state is
 				// logged and returns false.
-				if (ConnectionState == eConnectionState.Disconnected)
+				if (ConnectionState == eConnectionState.Offline)
 				{
 					var responseCode = Configurator.RemoveWorkstation(WorkstationName);
 
