@@ -16,9 +16,19 @@ namespace RENLEREX.Tests
     /// </summary>
     internal static class TestLog
     {
+        /// <summary>Entries that earlier runs left in the folder.</summary>
+        private static int _earlier = -1;
+
         public static Log Init()
         {
             Log.Instance.Init(Constants.EventLogFile, Constants.EventLogSource, true);
+            if (_earlier < 0)
+            {
+                using (EventLog log = new EventLog(Constants.EventLogFile))
+                {
+                    _earlier = log.Entries.Count;
+                }
+            }
             return Log.Instance;
         }
 
@@ -26,7 +36,7 @@ namespace RENLEREX.Tests
         {
             using (EventLog log = new EventLog(Constants.EventLogFile))
             {
-                return log.Entries.Cast<EventLogEntry>().LastOrDefault(e => e.Message.Contains(marker));
+                return log.Entries.Cast<EventLogEntry>().Skip(_earlier).LastOrDefault(e => e.Message.Contains(marker));
             }
         }
     }

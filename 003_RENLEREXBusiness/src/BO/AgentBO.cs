@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Reflection;
 using ConfiguratorAdaptor;
 using RENLEREX.Common;
@@ -61,9 +60,7 @@ namespace RENLEREX.Business.BO
                 uint retCode = Configurator.GetAgentInfo(agentUsername, ref _agent, ref _config, ref _rules);
                 if (retCode != 0)
                 {
-                    // Logs AgentUsername from _agent, not the agentUsername argument, so a failed
-                    // load may log an empty name.
-                    LogError("Failed to load agent [" + AgentUsername + "], error: 0x"+retCode.ToString("X8"), method);
+                    LogError("Failed to load agent [" + agentUsername + "], error: 0x"+retCode.ToString("X8"), method);
                 }
                 else
                 {
@@ -95,7 +92,7 @@ namespace RENLEREX.Business.BO
                 _config.IsAssigned = isAssigned;
                 uint retCode = Configurator.SetAgentConfig(_config, false);
                 if (retCode != 0)
-                    LogError(string.Format("Failed to save {0} rules, error: 0x{1}", this, retCode.ToString("X8")), method);
+                    LogError(string.Format("Failed to save {0} config, error: 0x{1}", this, retCode.ToString("X8")), method);
                 else
                     return true;
             }

@@ -51,12 +51,9 @@ namespace RENLEREX.Business.BO
                 Log.Error(msg, AppUserIdentity, method);
         }
 
-        protected void LogException(Exception ex, string msg, string method = null)
+        protected void LogException(Exception ex, string method = null)
         {
-            if (msg == null)
-                Log.Exception(ex, AppUserIdentity, method, "");
-            else
-                Log.Exception(new Exception(msg, ex), AppUserIdentity, method, "");
+            Log.Exception(ex, AppUserIdentity, method, "");
         }
 
         protected void LogAccessViolation(string method)

@@ -61,7 +61,7 @@ namespace RENLEREX.Business.BO
 		public bool Load(string workstationName)
 		{
 			string fullMethodName = GetType().ToString() + "." + MethodBase.GetCurrentMethod().Name;
-			bool success = true;
+			bool success = false;
 
 			try
 			{
