@@ -192,19 +192,28 @@ internal static unsafe class Module1
 		return 0u;
 	}
 
-	private static uint Remove(ConfiguratorGUIClient* client, Func<Server, Dictionary<string, Component>> table, string name)
+	/// <summary>
+	/// Applies one change to a component of the connected server and counts it.
+	/// </summary>
+	private static uint Change(ConfiguratorGUIClient* client, Func<Server, Dictionary<string, Component>> table, string name, Action<Server, Component> change)
 	{
 		lock (ConfiguratorServer.Sync)
 		{
-			Component component;
-			uint ret = Find(client, table, name, out component);
+			Component c;
+			uint ret = Find(client, table, name, out c);
 			if (ret == 0)
 			{
-				table(Connected(client)).Remove(name);
-				Connected(client).Version++;
+				Server server = Connected(client);
+				change(server, c);
+				server.Version++;
 			}
 			return ret;
 		}
+	}
+
+	private static uint Remove(ConfiguratorGUIClient* client, Func<Server, Dictionary<string, Component>> table, string name)
+	{
+		return Change(client, table, name, (server, c) => table(server).Remove(name));
 	}
 
 	// doRefresh: the in-process server keeps no cache, so there is nothing to refresh.
@@ -226,41 +235,27 @@ internal static unsafe class Module1
 
 	public static uint SetScreenServerConfig(ConfiguratorGUIClient* client, string screenServerName, ScreenServerConfig config, bool doRefresh)
 	{
-		lock (ConfiguratorServer.Sync)
+		return Change(client, s => s.ScreenServers, screenServerName, (server, c) =>
 		{
-			Component c;
-			uint ret = Find(client, s => s.ScreenServers, screenServerName, out c);
-			if (ret == 0)
-			{
-				c.Config = ConfiguratorServer.Copy(config);
-				((ScreenServer)c.Record).IsAssigned = config.IsAssigned;
-				Connected(client).Version++;
-			}
-			return ret;
-		}
+			c.Config = ConfiguratorServer.Copy(config);
+			((ScreenServer)c.Record).IsAssigned = config.IsAssigned;
+		});
 	}
 
 	public static uint UnassignScreenServerWorkstations(ConfiguratorGUIClient* client, string screenServerName)
 	{
-		lock (ConfiguratorServer.Sync)
+		return Change(client, s => s.ScreenServers, screenServerName, (server, c) =>
 		{
-			Component c;
-			uint ret = Find(client, s => s.ScreenServers, screenServerName, out c);
-			if (ret == 0)
+			foreach (Component ws in server.Workstations.Values)
 			{
-				foreach (Component ws in Connected(client).Workstations.Values)
+				WorkstationConfig config = (WorkstationConfig)ws.Config;
+				if (string.Equals(config.ScreenServerName, screenServerName, StringComparison.OrdinalIgnoreCase))
 				{
-					WorkstationConfig config = (WorkstationConfig)ws.Config;
-					if (string.Equals(config.ScreenServerName, screenServerName, StringComparison.OrdinalIgnoreCase))
-					{
-						config.IsAssigned = ((Workstation)ws.Record).IsAssigned = false;
-						config.ScreenServerName = ((Workstation)ws.Record).ScreenServerName = "";
-					}
+					config.IsAssigned = ((Workstation)ws.Record).IsAssigned = false;
+					config.ScreenServerName = ((Workstation)ws.Record).ScreenServerName = "";
 				}
-				Connected(client).Version++;
 			}
-			return ret;
-		}
+		});
 	}
 
 	public static uint RemoveScreenServer(ConfiguratorGUIClient* client, string screenServerName)
@@ -286,18 +281,11 @@ internal static unsafe class Module1
 
 	public static uint SetAgentConfig(ConfiguratorGUIClient* client, AgentConfig config, bool doRefresh)
 	{
-		lock (ConfiguratorServer.Sync)
+		return Change(client, s => s.Agents, config.AgentUsername, (server, c) =>
 		{
-			Component c;
-			uint ret = Find(client, s => s.Agents, config.AgentUsername, out c);
-			if (ret == 0)
-			{
-				c.Config = ConfiguratorServer.Copy(config);
-				((Agent)c.Record).IsAssigned = config.IsAssigned;
-				Connected(client).Version++;
-			}
-			return ret;
-		}
+			c.Config = ConfiguratorServer.Copy(config);
+			((Agent)c.Record).IsAssigned = config.IsAssigned;
+		});
 	}
 
 	public static uint SetAgentRules(ConfiguratorGUIClient* client, string agentUsername, List<Rule> rules, bool doRefresh)
@@ -307,17 +295,7 @@ internal static unsafe class Module1
 
 	private static uint SetRules(ConfiguratorGUIClient* client, Func<Server, Dictionary<string, Component>> table, string name, List<Rule> rules)
 	{
-		lock (ConfiguratorServer.Sync)
-		{
-			Component c;
-			uint ret = Find(client, table, name, out c);
-			if (ret == 0)
-			{
-				c.Rules = rules.ConvertAll(r => r.Copy());
-				Connected(client).Version++;
-			}
-			return ret;
-		}
+		return Change(client, table, name, (server, c) => c.Rules = rules.ConvertAll(r => r.Copy()));
 	}
 
 	public static uint RemoveAgent(ConfiguratorGUIClient* client, string agentUsername)
@@ -344,22 +322,15 @@ internal static unsafe class Module1
 
 	public static uint SetWorkstationConfig(ConfiguratorGUIClient* client, WorkstationConfig config, bool doRefresh)
 	{
-		lock (ConfiguratorServer.Sync)
+		return Change(client, s => s.Workstations, config.WorkstationName, (server, c) =>
 		{
-			Component c;
-			uint ret = Find(client, s => s.Workstations, config.WorkstationName, out c);
-			if (ret == 0)
-			{
-				c.Config = ConfiguratorServer.Copy(config);
-				Workstation workstation = (Workstation)c.Record;
-				workstation.IsAssigned = config.IsAssigned;
-				workstation.ScreenServerName = config.ScreenServerName;
-				workstation.LicenceType = config.LicenceType;
-				workstation.DesktopIcon = config.DesktopIcon;
-				Connected(client).Version++;
-			}
-			return ret;
-		}
+			c.Config = ConfiguratorServer.Copy(config);
+			Workstation workstation = (Workstation)c.Record;
+			workstation.IsAssigned = config.IsAssigned;
+			workstation.ScreenServerName = config.ScreenServerName;
+			workstation.LicenceType = config.LicenceType;
+			workstation.DesktopIcon = config.DesktopIcon;
+		});
 	}
 
 	public static uint SetWorkstationRules(ConfiguratorGUIClient* client, string workstationName, List<Rule> rules, bool doRefresh)
