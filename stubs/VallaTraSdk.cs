@@ -39,7 +39,6 @@ internal static unsafe class Module1
 	{
 		public Service Service;
 		public uint Token;
-		public int PlaybackPort;
 	}
 
 	public static void* @new(uint size)
@@ -135,8 +134,8 @@ internal static unsafe class Module1
 			{
 				return SC_ERR_NO_CONNECTION;
 			}
+			// The playback port serves recordings' playback, which this service does not stand in for.
 			ClientSession session = new ClientSession { Service = service, Token = ++service.LastToken };
-			session.PlaybackPort = serverPlaybackPort == 0 ? QueryService.DefaultPlaybackPort : serverPlaybackPort;
 			*clientId = (ClientId*)Marshal.AllocHGlobal(sizeof(ClientId));
 			(*clientId)->Session = GCHandle.ToIntPtr(GCHandle.Alloc(session));
 			*token = session.Token;
@@ -323,7 +322,6 @@ namespace VallaTra.StandIn
 	public static class QueryService
 	{
 		public const int DefaultSdkPort = 6000;
-		public const int DefaultPlaybackPort = 6001;
 
 		internal static readonly object Sync = new object();
 		private static readonly Dictionary<string, Service> _services = new Dictionary<string, Service>(StringComparer.OrdinalIgnoreCase);
