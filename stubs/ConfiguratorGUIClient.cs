@@ -35,13 +35,25 @@ internal static unsafe class Module1
 		public int SeenVersion;
 	}
 
+	/// <summary>A zeroed block, so a client that fcr never reached holds no session.</summary>
 	public static void* @new(ulong size)
 	{
-		return (void*)Marshal.AllocHGlobal((IntPtr)(long)size);
+		void* ptr = (void*)Marshal.AllocHGlobal((IntPtr)(long)size);
+		for (ulong i = 0; i < size; i++)
+		{
+			((byte*)ptr)[i] = 0;
+		}
+		return ptr;
 	}
 
+	/// <summary>Destroys the client in the block, ending its session, and frees the block.</summary>
 	public static void delete(void* ptr, ulong size)
 	{
+		IntPtr session = ((ConfiguratorGUIClient*)ptr)->Session;
+		if (session != IntPtr.Zero)
+		{
+			GCHandle.FromIntPtr(session).Free();
+		}
 		Marshal.FreeHGlobal((IntPtr)ptr);
 	}
 

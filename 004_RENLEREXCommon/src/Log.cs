@@ -166,7 +166,7 @@ namespace RENLEREX.Common
             }
             else
             {
-                Error("SQL EXCEPTION (NULL)", "", sqlCommandText);
+                Error("SQL EXCEPTION (NULL)\r\n\nSqlCmd:\r\n  " + sqlCommandText, "", location);
             }
         }
         /// <summary>

@@ -87,7 +87,7 @@ namespace RENLEREX.Tests
             Assert.Equal(0u, configurator.GetAssignedDynamicWorkstationCount());
 
             Assert.False(reloaded.Delete());
-            Assert.Contains("it is still connected!", TestLog.Last("Cannot delete SS1").Message);
+            Assert.Contains("it is still connected!", TestLog.Last("Cannot delete ScreenServer [SS1]").Message);
             ConfiguratorServer.SetConnectionStateFlags(Name, "SS1", ConStateBitFlag.cns_none);
             Assert.True(new ScreenServerBO("SS1").Delete());
             Assert.False(new ScreenServerBO("SS1").Exists);
@@ -157,7 +157,7 @@ namespace RENLEREX.Tests
             Assert.False(workstation.SaveRules());
             Assert.False(new AgentBO("jdoe").SaveConfig(true));
             Assert.False(new ScreenServerBO("SS1").SaveRetentionHours(1));
-            Assert.Contains("User:\t\t viewer", TestLog.Last("User [viewer] does not have access rights to modify SS1").Message);
+            Assert.Contains("User:\t\t viewer", TestLog.Last("User [viewer] does not have access rights to modify ScreenServer [SS1]").Message);
             Assert.False(new WorkstationBO("WS3").IsAssigned);
 
             ConnectAs("editor", "edit");

@@ -179,7 +179,7 @@ namespace RENLEREX.Business.BO
 
         public override string ToString()
         {
-            return ScreenServerName + " [" + ScreenServerName + "]";
+            return "ScreenServer [" + ScreenServerName + "]";
         }
         #endregion
 

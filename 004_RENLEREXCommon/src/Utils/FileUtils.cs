@@ -200,7 +200,7 @@ namespace RENLEREX.Common.Utils
             try
             {
                 // FileMode.Create overwrites an existing file.
-                FileStream oFileStream = new FileStream(sAbsolutePath, FileMode.Create);
+                using FileStream oFileStream = new FileStream(sAbsolutePath, FileMode.Create);
                 oFileStream.Write(Buffer, 0, Buffer.Length);
                 oFileStream.Close();
                 oFileStream.Dispose();
@@ -270,7 +270,7 @@ namespace RENLEREX.Common.Utils
 
                     try
                     {
-                        System.Drawing.Image oImage = Image.FromFile(sAbsoluteImagePath);
+                        using System.Drawing.Image oImage = Image.FromFile(sAbsoluteImagePath);
 
                         bSuccess = GenUtils.SaveImageCustomSize(sAbsoluteThumbPath, oImage, nThumbnailWidth, nThumbnailHeight, ref nImageWidth, ref nImageHeight);
                         if (!bSuccess)

@@ -1191,8 +1191,8 @@ namespace RENLEREX.Common.Utils
 
             try
             {
-                Bitmap newImage = new Bitmap(nActualWidth, nActualHeight);
-                Graphics g = Graphics.FromImage(newImage);
+                using Bitmap newImage = new Bitmap(nActualWidth, nActualHeight);
+                using Graphics g = Graphics.FromImage(newImage);
                 g.SmoothingMode = SmoothingMode.HighQuality;
                 g.CompositingQuality = CompositingQuality.HighQuality;
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -1250,10 +1250,13 @@ namespace RENLEREX.Common.Utils
             }
 
             // create output file
-            if (SaveImageCustomSize(sAbsPathOut, imgOriginal, nMaxWidthOut, nMaxHeightOut, ref nActualWidthOut, ref nActualHeightOut))
+            using (imgOriginal)
             {
-                // success
-                return true;
+                if (SaveImageCustomSize(sAbsPathOut, imgOriginal, nMaxWidthOut, nMaxHeightOut, ref nActualWidthOut, ref nActualHeightOut))
+                {
+                    // success
+                    return true;
+                }
             }
 
             Log.Warning("Failed to converted image " + sAbsPathIn + " to " + sAbsPathOut, null, null);

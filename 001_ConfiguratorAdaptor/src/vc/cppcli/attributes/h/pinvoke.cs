@@ -1520,8 +1520,15 @@ namespace ConfiguratorAdaptor
 			}
 		}
 
-		private void CleanUp()
+		private unsafe void CleanUp()
 		{
+			// Frees the native client that the constructor allocated, once.
+			if (m_pConfigGuiClient != null)
+			{
+				Module1.delete((void*)m_pConfigGuiClient, 32uL);
+				m_pConfigGuiClient = null;
+			}
+			GC.KeepAlive(this);
 		}
 
 		public unsafe uint Shutdown()
@@ -1597,7 +1604,7 @@ namespace ConfiguratorAdaptor
 		}
 
 		/// <summary>
-		/// Both branches defer to the base class. Disposal does not free anything allocated in the
+		/// Both branches defer to the base class. Disposal frees the native client allocated in the
 		/// constructor.
 		/// </summary>
 		[HandleProcessCorruptedStateExceptions]
@@ -1607,6 +1614,7 @@ namespace ConfiguratorAdaptor
 			{
 				try
 				{
+					CleanUp();
 				}
 				finally
 				{
